@@ -226,7 +226,7 @@ namespace CM2Util
             msg?.Update("Vertices: " + ipts.Count + " => " + fpts.Count + "\n");
 
             // 3
-            if (orient_triangles) { MeshUtility.OrientTriangles(fmts); }
+            if (orient_triangles) { MeshUtility.OrientTriangles(fmts, fpts); }
             if (idx2colr != null)
             {
                 var fmapping = new KeyedHashset<int, int>();

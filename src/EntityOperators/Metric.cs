@@ -1,0 +1,10 @@
+namespace EntityOperators
+{
+    public static class Metric
+    {
+        public enum LengthType
+        {
+            Min
+        }
+    }
+}
