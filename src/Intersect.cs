@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 
-using EntityOperators;
 using EntityOperators.Map;
 
 using devDept.Geometry;
@@ -31,7 +30,7 @@ namespace CM2Util
                 : icolr2idx.OrderBy((p) => p.Key).SelectMany((p) => p.Value.OrderBy((i) => i));
             foreach (int i in coloured.Concat(Enumerable.Range(0, imts.Count)))
             {
-                if (imts.IsValidIndex(i) && !placed[i]) { placed[i] = true; ord.Add(i); }
+                if (!placed[i]) { placed[i] = true; ord.Add(i); }
             }
             order = ord.ToArray();
             omts = ord.Select((i) => imts[i]).ToList();
@@ -42,7 +41,7 @@ namespace CM2Util
             ocolr2idx = new KeyedHashset<int, int>();
             foreach (var pair in icolr2idx)
             {
-                foreach (int i in pair.Value.Where((i) => imts.IsValidIndex(i))) { ocolr2idx.Add(pair.Key, place[i]); }
+                foreach (int i in pair.Value) { ocolr2idx.Add(pair.Key, place[i]); }
             }
             return true;
         }

@@ -11,7 +11,7 @@ namespace EntityOperators
         public static void BoundingBox(IEnumerable<Point3D> pts, out Point3D min, out Point3D max)
         {
             min = null; max = null;
-            foreach (var p in pts.WhereInstanced())
+            foreach (var p in pts)
             {
                 if (min == null) { min = new Point3D(p.X, p.Y, p.Z); max = new Point3D(p.X, p.Y, p.Z); continue; }
                 min = new Point3D(Math.Min(min.X, p.X), Math.Min(min.Y, p.Y), Math.Min(min.Z, p.Z));
