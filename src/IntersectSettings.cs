@@ -24,6 +24,7 @@ namespace CM2Util
         
         public const double EFFECTIVE_MIN_TOL = 1E-6;
         public const int DEFAULT_MAX_ITERATION = 1;
+        public const int MULTI_MAX_ITERATION = 5;
 
         private ToleranceOptions _toleranceOption;
         public bool Run;
@@ -77,7 +78,7 @@ namespace CM2Util
 				case Mode.Once:
 					MaxIterations = DEFAULT_MAX_ITERATION; break;
 				case Mode.MultiIterations:
-					MaxIterations = DEFAULT_MAX_ITERATION; break;
+					MaxIterations = MULTI_MAX_ITERATION; break;
 			}
 		}
 

@@ -93,8 +93,8 @@ namespace CM2Util.Tests
         [Fact]
         public void RunHybridPassesWhileIntersectionsRemainAndStopsWhenAsked()
         {
-            var iset = new IntersectSettings(IntersectSettings.Mode.Once) { MaxIterations = 3 };
-            foreach (var (boxes, expected) in new[] { (Boxes.Overlapping(), 3), (Boxes.Apart(), 1) })
+            var iset = new IntersectSettings(IntersectSettings.Mode.MultiIterations);
+            foreach (var (boxes, expected) in new[] { (Boxes.Overlapping(), 5), (Boxes.Apart(), 1) })
             {
                 int passes = 0;
                 Assert.True(Intersect.RunHybrid(boxes.MTs, out _, boxes.Pts, out _, boxes.Idx2Colr, out _,
