@@ -210,7 +210,7 @@ namespace CM2Util
             
             // 1 & 2
             if (!MeshUtility.CleanMesh(ipts, imts, out var cpts, out var cmts,
-                out var mcmts, out f2f, rmv_duplicate))
+                out var v2cv, out f2f, rmv_duplicate))
             {
                 msg?.Update("null cpts, cmts or f2f\n");
                 return false;
@@ -218,7 +218,7 @@ namespace CM2Util
             msg?.Update("Triangles: " + imts.Count + " => " + cmts.Count + "\n");
 
             // 4
-            if (!Filter.FilterOutUnusedVertices(cmts, cpts, out var fmts, out var fpts, out var umfpts))
+            if (!Filter.FilterOutUnusedVertices(cmts, cpts, out var fmts, out var fpts, out var cv2fv))
             {
                 msg?.Update("null fpts or fmts\n");
                 return false;
@@ -241,10 +241,10 @@ namespace CM2Util
                 mapping = inverse_mapping ? fmapping.ColourToIdx() : fmapping;
             }
             v2v = new int[ipts.Count];
-            for (int i = 0; i < mcmts.Length; i++)
+            for (int i = 0; i < v2cv.Length; i++)
             {
-                int icmti = mcmts[i];
-                if (umfpts.IsValidIndex(icmti)) { v2v[i] = umfpts[icmti]; }
+                int cv = v2cv[i];
+                if (cv2fv.IsValidIndex(cv)) { v2v[i] = cv2fv[cv]; }
             }            
             
             omts = fmts.ToList();
